@@ -35,4 +35,19 @@ public class SceneTests {
 		b.Resolve(2);
 		Assert.Equal(new[] { 1, 2 }, all.Value);
 	}
+
+	[Fact]
+	public void ThirdPartyNotices() {
+		Assert.Contains("License data written.", Play("thirdparty"));
+		var notices = File.ReadAllText("src/ZFBrowser/ThirdPartyNotices.txt");
+		var sep = new string('-', 71) + "\n";
+		Assert.Contains("Chromium Embedded Framework\nhttps://bitbucket.org/chromiumembedded/cef\n", notices);
+		Assert.Contains("SQLite\nhttps://sqlite.org/\n" + sep + "The author disclaims", notices);
+		Assert.Contains("six\nhttps://github.com/benjaminp/six\n---", notices);
+		Assert.Matches(@"Copyright \(c\) 2010-2020 Benjamin Peterson\s+/\*\s+\*\s+--- See MIT License at the end of this file ---", notices);
+		Assert.Equal(notices.IndexOf("Permission is hereby granted"), notices.LastIndexOf("Permission is hereby granted"));
+		Assert.Contains(sep + sep + "MIT License\n" + sep + sep + "Permission is hereby granted", notices);
+		Assert.Contains("Speech Dispatcher\nhttps://github.com/brailcom/speechd\n" + sep + "GNU LESSER GENERAL PUBLIC LICENSE", notices);
+		Assert.DoesNotContain("logilab", notices);
+	}
 }
