@@ -61,6 +61,7 @@ public class Test_Cookies : MonoBehaviour {
 			})
 			.ToWaitFor();
 		}
+		browser.CookieManager.ClearAll();
 		//modify and delete test
 		yield return Promise<JSONNode>.All(
 			browser.CallFunction("setCookie", "cookie1=value1"),

@@ -50,4 +50,9 @@ public class SceneTests {
 		Assert.Contains("Speech Dispatcher\nhttps://github.com/brailcom/speechd\n" + sep + "GNU LESSER GENERAL PUBLIC LICENSE", notices);
 		Assert.DoesNotContain("logilab", notices);
 	}
+
+	[Fact]
+	public void CookieScenePasses() {
+		Assert.Contains("Test scene passed.", Play("cookies"));
+	}
 }
