@@ -55,4 +55,20 @@ public class SceneTests {
 	public void CookieScenePasses() {
 		Assert.Contains("Test scene passed.", Play("cookies"));
 	}
+
+	[Fact]
+	public void GuiScene() {
+		Play("gui");
+		var test = Frame.components.OfType<Test_CreateGUI>().Last();
+		var copy = Frame.components.OfType<Browser>().Last();
+		Assert.NotSame(test.prefab, copy.gameObject);
+		Assert.Null(test.prefab.transform.parent);
+		var rt = copy.GetComponent<RectTransform>();
+		Assert.Same(test.canvas.transform, rt.parent);
+		Assert.Equal((new Vector2(0, 0), new Vector2(1, 1), new Vector2(120, 49), new Vector2(-120, -21)), (rt.anchorMin, rt.anchorMax, rt.offsetMin, rt.offsetMax));
+		Assert.Equal(Vector3.one, rt.localScale);
+		Assert.Equal("https://game.local/test/Display_Cursors.html", copy.Url);
+		Assert.Equal("Display Cursors", (string)copy.EvalJS("document.title", "test").Value);
+		Assert.Equal(2, Player.Main(new[] { "nope" }));
+	}
 }
