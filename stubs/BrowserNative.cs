@@ -16,7 +16,7 @@ using UnityEngine;
 using ZenFulcrum.EmbeddedBrowser;
 
 public class BrowserNative : ICookieProvider {
-	public static readonly List<ZenFulcrum.EmbeddedBrowser.Cookie> cookies = new List<ZenFulcrum.EmbeddedBrowser.Cookie>();
+	public static readonly List<Cookie> cookies = new List<Cookie>();
 
 	readonly JsScriptingService scripting = new JsScriptingService();
 	readonly IBrowsingContext context;
@@ -73,6 +73,6 @@ public class BrowserNative : ICookieProvider {
 		var pair = text.Split(';')[0].Split('=', 2);
 		// AngleSharp also hands on a response's empty cookie header.
 		if (pair.Length < 2) return;
-		new ZenFulcrum.EmbeddedBrowser.Cookie(null) { name = pair[0].Trim(), value = pair[1].Trim(), domain = url.Host }.Update();
+		new Cookie(null) { name = pair[0].Trim(), value = pair[1].Trim(), domain = url.Host }.Update();
 	}
 }
