@@ -103,7 +103,7 @@ public class GenThirdParty : MonoBehaviour {
 			blacklistNotes.Remove(name);
 		} else if (name == "Google VR SDK") {
 			int beginInd = license.IndexOf("Following applies to:\n  everything under ./bench/btl", StringComparison.Ordinal);
-			int endInd = license.IndexOf("----------------------------------------------------------------------", beginInd, StringComparison.Ordinal);
+			int endInd = license.IndexOf("----------------------------------------------------------------------", Math.Max(beginInd, 0), StringComparison.Ordinal);
 			if (beginInd < 0 || endInd < 0) {
 				throw new Exception("Failed to find bad bit of eigen");
 			}
